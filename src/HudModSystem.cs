@@ -8,12 +8,12 @@
  * is the only bar added and removed at runtime.
  */
 using Gui.Hud;
-using Gui.Shared;
 using Gui.Widgets.Framework;
 using HydrateOrDiedrate;
 using HydrateOrDiedrate.HUD;
 using HarmonyLib;
 using HudUI.Widgets;
+using System.Collections.Generic;
 using Vintagestory.API;
 using Vintagestory.API.Client;
 using Vintagestory.API.Common;
@@ -38,6 +38,10 @@ public class HudModSystem : ModSystem
     private float _currentOxygen;
     private float _currentSaturation;
     private float _currentThirst;
+    /// <summary>
+    /// The HUD dialogs opened once the player is ready; Dispose closes and disposes them.
+    /// </summary>
+    private readonly List<GuiDialog> _dialogs = [];
     private Harmony? _harmony;
     /// <summary>
     /// Each stat has two notifiers: the plain one carries the fill fraction current / max, and the
@@ -72,8 +76,10 @@ public class HudModSystem : ModSystem
     public override void StartClientSide(ICoreClientAPI api)
     {
         _api = api;
+        HudUiConfig.Current = api.LoadModConfig<HudUiConfig>("hudui.json") ?? new();
 
         VanillaDialogCleanup.RemoveDialog(api, d => d is HudStatbar);
+        VanillaDialogCleanup.RemoveDialog(api, d => d is HudHotbar);
         VanillaDialogCleanup.RemoveDialog(api, d => d is HudElementInteractionHelp);
 
         // PatchAll applies every Harmony patch class in this assembly, including the prefixes that
@@ -130,6 +136,18 @@ public class HudModSystem : ModSystem
 
             return true;
         };
+        api.Event.IsPlayerReady += OnPlayerReady;
+    }
+
+    /// <summary>
+    /// Opens what replaces the vanilla HUD: the edge bars around the hotbar, the world interaction
+    /// help and the block info.
+    /// </summary>
+    private bool OnPlayerReady(ref EnumHandling handling)
+    {
+        _dialogs.AddRange([new HudEdgeBars(_api), new HudWorldInteractionHelp(_api), new HudBlockInfo(_api)]);
+        foreach (GuiDialog dialog in _dialogs) dialog.TryOpen();
+        return true;
     }
 
     private bool IsHydrateInstalled(ICoreClientAPI capi) => capi.ModLoader.IsModEnabled("hydrateordiedrate");
@@ -337,6 +355,11 @@ public class HudModSystem : ModSystem
     public override void Dispose()
     {
         _harmony?.UnpatchAll("gui.hud.patches");
+        foreach (GuiDialog dialog in _dialogs)
+        {
+            dialog.TryClose();
+            dialog.Dispose();
+        }
         _healthNotifier?.Dispose();
         _healthDisplayNotifier?.Dispose();
         _saturationNotifier?.Dispose();

@@ -78,7 +78,7 @@ internal class HeldInteractionRow : StatelessWidget
                 Padding = new EdgeInsets(8f, 4f, 8f, 4f),
             },
             child: new Row(
-                gap: 6f,
+                spacing: 6f,
                 mainAxisAlignment: MainAxisAlignment.Start,
                 crossAxisAlignment: CrossAxisAlignment.Center,
                 mainAxisSize: MainAxisSize.Min,

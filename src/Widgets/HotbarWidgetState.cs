@@ -186,7 +186,7 @@ internal class HotbarWidgetState : State<HotbarWidget>
                 list.Add(new SizedBox(2));
             // Hotkey codes are one-based, so slot 0 shows the binding for "hotbarslot1".
             list.Add(new HotbarSlot(_hotbarInv[i], _controller, GetHotkeyText($"hotbarslot{i + 1}"),
-                isSelected: _activeSlot == i));
+                isActive: _activeSlot == i));
         }
 
         // Backpack: gap then grid
