@@ -76,6 +76,8 @@ internal class ItemInfoOverlayState : State<ItemInfoOverlay>
         // Skip if the stack is unchanged
         if (itemstack.StackSize == _prevStackSize && itemstack.Id == _prevItemId && itemstack.Class == _prevItemClass) return;
 
+        // The active slot is the one ShowForSlot last showed, so its deduplication is reset first.
+        _prevSlotIndex = -1;
         ShowForSlot(player.InventoryManager.ActiveHotbarSlotNumber);
     }
 
