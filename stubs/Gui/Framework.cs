@@ -73,7 +73,7 @@ public abstract class BuildContext;
 /// <summary>Its size stays zero: there is no layout.</summary>
 public class RenderObject
 {
-    public Vector2 Size { get; internal set; }
+    public Vector2 Size { get; }
 }
 
 /// <summary>One mounted widget, with its state when the widget is stateful, in a dialog's tree.</summary>
@@ -83,10 +83,10 @@ public class Element(Widget widget, GuiBase owner, int depth) : BuildContext
     internal readonly int Depth = depth;
     internal bool Dirty;
     internal bool Mounted;
+    private State? _state;
 
     public Widget Widget { get; private set; } = widget;
     public GuiBase Owner { get; } = owner;
-    public State? State { get; private set; }
     public RenderObject RenderObject { get; } = new();
     public IReadOnlyList<Element> Children => _children;
 
@@ -94,10 +94,10 @@ public class Element(Widget widget, GuiBase owner, int depth) : BuildContext
     {
         if (Widget is StatefulWidget stateful)
         {
-            State = stateful.CreateState();
-            State.Element = this;
-            State.SetWidget(stateful);
-            State.InitState();
+            _state = stateful.CreateState();
+            _state.Element = this;
+            _state.SetWidget(stateful);
+            _state.InitState();
         }
         Mounted = true;
         Rebuild();
@@ -114,7 +114,7 @@ public class Element(Widget widget, GuiBase owner, int depth) : BuildContext
         IReadOnlyList<Widget> next = Widget switch
         {
             StatelessWidget stateless => [stateless.Build(this)],
-            StatefulWidget => [State!.Build(this)],
+            StatefulWidget => [_state!.Build(this)],
             _ => Widget.Children,
         };
         for (int i = Children.Count - 1; i >= next.Count; i--)
@@ -140,7 +140,7 @@ public class Element(Widget widget, GuiBase owner, int depth) : BuildContext
     private void Update(Widget widget)
     {
         Widget = widget;
-        State?.SetWidget((StatefulWidget)widget);
+        _state?.SetWidget((StatefulWidget)widget);
         Rebuild();
     }
 
@@ -150,7 +150,7 @@ public class Element(Widget widget, GuiBase owner, int depth) : BuildContext
         foreach (Element child in Children) child.Unmount();
         _children.Clear();
         Mounted = false;
-        State?.Dispose();
+        _state?.Dispose();
     }
 
     internal void MarkDirty()

@@ -57,8 +57,8 @@ public class PlayerInventoryManager(ClientEventAPI events)
 {
     private readonly Dictionary<string, InventoryBase> _inventories = new()
     {
-        [GlobalConstants.hotBarInvClassName] = new(GlobalConstants.hotBarInvClassName, 12),
-        [GlobalConstants.backpackInvClassName] = new(GlobalConstants.backpackInvClassName, 4),
+        [GlobalConstants.hotBarInvClassName] = new(12),
+        [GlobalConstants.backpackInvClassName] = new(4),
     };
     private int _activeSlot;
 
@@ -171,9 +171,8 @@ public class KeyCombination
     public override string ToString() => (Ctrl ? "Ctrl + " : "") + (Shift ? "Shift + " : "") + PrimaryAsString();
 }
 
-public class HotKey(string code, KeyCombination mapping)
+public class HotKey(KeyCombination mapping)
 {
-    public string Code { get; } = code;
     public KeyCombination? CurrentMapping { get; set; } = mapping;
     public Func<KeyCombination, bool>? Handler { get; set; }
 }
@@ -193,7 +192,7 @@ public delegate void BlockChangedDelegate(BlockPos pos, Block? oldBlock);
 /// </summary>
 public class ClientEventAPI(Func<long> clock)
 {
-    private readonly List<(long Id, Action<float> OnTick, int Interval, long[] LastCall)> _listeners = [];
+    private readonly List<TickListener> _listeners = [];
     private long _nextId;
 
     public event Action<ActiveSlotChangeEventArgs>? AfterActiveSlotChanged;
@@ -202,7 +201,7 @@ public class ClientEventAPI(Func<long> clock)
 
     public long RegisterGameTickListener(Action<float> onGameTick, int millisecondInterval)
     {
-        _listeners.Add((++_nextId, onGameTick, millisecondInterval, [clock()]));
+        _listeners.Add(new TickListener(++_nextId, onGameTick, millisecondInterval) { LastCall = clock() });
         return _nextId;
     }
 
@@ -213,9 +212,9 @@ public class ClientEventAPI(Func<long> clock)
     {
         foreach (var listener in _listeners.ToArray())
         {
-            long last = listener.LastCall[0];
+            long last = listener.LastCall;
             if (now - last < listener.Interval || !_listeners.Contains(listener)) continue;
-            listener.LastCall[0] = now;
+            listener.LastCall = now;
             listener.OnTick((now - last) / 1000f);
         }
     }
@@ -231,6 +230,11 @@ public class ClientEventAPI(Func<long> clock)
             EnumHandling handling = EnumHandling.PassThrough;
             handler(ref handling);
         }
+    }
+
+    private sealed record TickListener(long Id, Action<float> OnTick, int Interval)
+    {
+        public long LastCall { get; set; }
     }
 }
 

@@ -45,7 +45,6 @@ public class Block(int id, string name) : CollectibleObject(id, name)
 
 public class SkillItem
 {
-    public string Name { get; set; } = "";
     public LoadedTexture? Texture { get; set; }
 }
 
@@ -97,13 +96,11 @@ public class InventoryBase : IInventory
 {
     private readonly ItemSlot[] _slots;
 
-    public InventoryBase(string className, int count)
+    public InventoryBase(int count)
     {
-        ClassName = className;
         _slots = Enumerable.Range(0, count).Select(i => new ItemSlot(this, i)).ToArray();
     }
 
-    public string ClassName { get; }
     public bool IsOpened { get; private set; }
     public int Count => _slots.Length;
     public ItemSlot? this[int slotId] => slotId >= 0 && slotId < Count ? _slots[slotId] : null;

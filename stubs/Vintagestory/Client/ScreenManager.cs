@@ -24,7 +24,7 @@ public class HotKeyManager
     }
 
     public void RegisterHotKey(string code, int keyCode, bool ctrl = false, bool shift = false) =>
-        _hotkeys[code] = new HotKey(code, new KeyCombination { KeyCode = keyCode, Ctrl = ctrl, Shift = shift });
+        _hotkeys[code] = new HotKey(new KeyCombination { KeyCode = keyCode, Ctrl = ctrl, Shift = shift });
 
     public HotKey? GetHotKeyByCode(string code) => _hotkeys.GetValueOrDefault(code);
 
