@@ -368,6 +368,8 @@ public class HudModSystem : ModSystem
         _oxygenDisplayNotifier?.Dispose();
         _stabilityNotifier?.Dispose();
         _stabilityDisplayNotifier?.Dispose();
+        _thirstNotifier?.Dispose();
+        _thirstDisplayNotifier?.Dispose();
         base.Dispose();
     }
 }

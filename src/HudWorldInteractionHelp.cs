@@ -58,11 +58,12 @@ public class HudWorldInteractionHelp(ICoreClientAPI capi) : GuiBase(capi)
 
     protected override Widget Build()
     {
-        _source ??= new(capi);
-        // Visibility is seeded from the current setting, and the watcher keeps it updated when the
-        // setting changes, such as through the hotkey handler in HudModSystem.
+        // Visibility is seeded from the current setting, and the watcher, added once with the
+        // source, keeps it updated when the setting changes, such as through the hotkey handler in
+        // HudModSystem.
         _visible = ClientSettings.ShowBlockInteractionHelp;
-        ClientSettings.Inst.AddWatcher<bool>("showBlockInteractionHelp", OnSettingChanged);
+        if (_source is null) ClientSettings.Inst.AddWatcher<bool>("showBlockInteractionHelp", OnSettingChanged);
+        _source ??= new(capi);
         return new WorldInteractionHelp(capi, _source);
     }
 

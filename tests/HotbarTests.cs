@@ -82,12 +82,21 @@ public class HotbarTests
 
         hud.Player.InventoryManager.ActiveHotbarSlotNumber = 2;
         Assert.Equal([A("un2"), A("eq3")], hud.Client.PlayedSounds.Skip(3).Select(s => s.Location));
+        Assert.True(loops[0] is { FadedOut: true, IsDisposed: false });
+        hud.Run(1000);
         Assert.True(loops[0] is { FadedOut: true, IsDisposed: true, IsPlaying: false });
         Assert.True(loops[1] is { FadedOut: false, IsPlaying: true });
 
         Slot(hud, 11).Itemstack = new ItemStack(Item(4, "buzz"));
         Assert.Equal(3, loops.Count);
         Assert.True(loops[2].IsPlaying);
+
+        // Away and back within the fade-out: the item keeps an idle loop.
+        hud.Player.InventoryManager.ActiveHotbarSlotNumber = 1;
+        hud.Player.InventoryManager.ActiveHotbarSlotNumber = 2;
+        hud.Run(1000);
+        Assert.True(loops[^1] is { IsPlaying: true, IsDisposed: false });
+        Assert.Equal(A("sounds/buzz.ogg"), loops[^1].Params.Location);
     }
 
     [Fact]

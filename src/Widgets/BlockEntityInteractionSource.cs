@@ -168,7 +168,7 @@ internal sealed class BlockEntityInteractionSource : ChangeNotifier
         _lastBlockPos = null;
         _lastEntityId = 0;
         _worldPos = null;
-        _interactions.Clear();
+        _interactions = [];
         NotifyListeners();
     }
 

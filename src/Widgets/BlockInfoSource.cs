@@ -162,10 +162,12 @@ internal sealed class BlockInfoSource : ChangeNotifier
     {
         IClientPlayer? player = _capi.World?.Player;
         if (player?.CurrentBlockSelection == null) return;
-        // The changed position is compared with the raw selection position, not the offset target
-        // that ResolveBlock reads.
-        if (!pos.Equals(player.CurrentBlockSelection.Position)) return;
-        ResolveBlock(player, player.CurrentBlockSelection);
+        // The changed position is compared with the raw selection position and, for an offset
+        // selection, with the target behind it that ResolveBlock reads.
+        BlockSelection sel = player.CurrentBlockSelection;
+        Vec3i rev = sel.Face.Opposite.Normali;
+        if (!pos.Equals(sel.Position) && !(sel.DidOffset && pos.Equals(sel.Position.AddCopy(rev.X, rev.Y, rev.Z)))) return;
+        ResolveBlock(player, sel);
     }
 
     public override void Dispose()

@@ -48,8 +48,8 @@ internal class EdgeBarWidgetState : State<EdgeBarWidget>
     public override void InitState()
     {
         base.InitState();
-        // The noise is baked once per state and then sampled as a repeating shader. This lets the
-        // drifting offset scroll past the 64x256 tile without any seam logic.
+        // The noise is baked once per state, stitched to its 64x256 tile, and then sampled as a
+        // repeating shader. This lets the drifting offset scroll past the tile without a seam.
         _noiseImage = BakeNoise();
         _noiseShader = _noiseImage.ToShader(SKShaderTileMode.Repeat, SKShaderTileMode.Repeat);
         // The side passed here is always Left; the layout side is decided by the panel, not by the
@@ -62,7 +62,7 @@ internal class EdgeBarWidgetState : State<EdgeBarWidget>
     {
         using SKSurface surface = SKSurface.Create(new SKImageInfo(64, 256, SKColorType.Rgba8888, SKAlphaType.Premul));
         using SKPaint paint = new();
-        paint.Shader = SKShader.CreatePerlinNoiseTurbulence(0.015f, 0.03f, 4, 0f);
+        paint.Shader = SKShader.CreatePerlinNoiseTurbulence(0.015f, 0.03f, 4, 0f, new SKPointI(64, 256));
         surface.Canvas.DrawRect(SKRect.Create(64, 256), paint);
         return surface.Snapshot();
     }

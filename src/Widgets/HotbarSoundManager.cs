@@ -21,7 +21,7 @@ public class HotbarSoundManager : IDisposable
 
     /// <summary>
     /// These dictionaries own the loaded loop objects. Entries leave either when their fade-out
-    /// finishes or when Dispose stops and frees them.
+    /// starts or when Dispose stops and frees them.
     /// </summary>
     private readonly Dictionary<AssetLocation, ILoadedSound> _leftIdleSounds = new();
     private readonly Dictionary<AssetLocation, ILoadedSound> _rightIdleSounds = new();
@@ -90,13 +90,13 @@ public class HotbarSoundManager : IDisposable
                 && idleSounds.TryGetValue(prevSounds.Idle.Location, out var idleToFreeze))
             {
                 var idleKey = prevSounds.Idle.Location;
-                // The fade-out callback stops and disposes the sound and removes its entry. The
-                // dictionary key stays present until that callback runs.
+                // The entry is removed at once, so switching back during the fade starts a new loop.
+                // The fade-out callback stops and disposes the sound.
+                idleSounds.Remove(idleKey);
                 idleToFreeze.FadeOut(1f, s =>
                 {
                     s.Stop();
                     s.Dispose();
-                    idleSounds.Remove(idleKey);
                 });
             }
         }

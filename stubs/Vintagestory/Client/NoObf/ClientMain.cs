@@ -54,7 +54,7 @@ public class ClientMain : IClientWorldAccessor
 
     public ILoadedSound LoadSound(SoundParams sound)
     {
-        LoadedSound loaded = new(sound);
+        LoadedSound loaded = new(sound, Api.Event);
         LoadedSounds.Add(loaded);
         return loaded;
     }
@@ -155,8 +155,11 @@ public class ClientSettings
     }
 }
 
-/// <summary>A sound that plays nowhere: it records being started, stopped, faded and disposed.</summary>
-public class LoadedSound(SoundParams sound) : ILoadedSound
+/// <summary>
+/// A sound that plays nowhere: it records being started, stopped, faded and disposed. A fade calls
+/// its callback once its seconds have passed on the game clock.
+/// </summary>
+public class LoadedSound(SoundParams sound, ClientEventAPI events) : ILoadedSound
 {
     public SoundParams Params { get; } = sound;
     public bool IsPlaying { get; private set; }
@@ -173,13 +176,23 @@ public class LoadedSound(SoundParams sound) : ILoadedSound
     public void FadeIn(float seconds, Action<ILoadedSound> onFaded)
     {
         FadedIn = true;
-        onFaded(this);
+        CallAfter(seconds, onFaded);
     }
 
     public void FadeOut(float seconds, Action<ILoadedSound> onFaded)
     {
         FadedOut = true;
-        onFaded(this);
+        CallAfter(seconds, onFaded);
+    }
+
+    private void CallAfter(float seconds, Action<ILoadedSound> onFaded)
+    {
+        long id = 0;
+        id = events.RegisterGameTickListener(_ =>
+        {
+            events.UnregisterGameTickListener(id);
+            onFaded(this);
+        }, (int)(seconds * 1000));
     }
 }
 
