@@ -156,14 +156,13 @@ public class ClientSettings
 }
 
 /// <summary>
-/// A sound that plays nowhere: it records being started, stopped, faded and disposed. A fade calls
+/// A sound that plays nowhere: it records being started, stopped, faded out and disposed. A fade calls
 /// its callback once its seconds have passed on the game clock.
 /// </summary>
 public class LoadedSound(SoundParams sound, ClientEventAPI events) : ILoadedSound
 {
     public SoundParams Params { get; } = sound;
     public bool IsPlaying { get; private set; }
-    public bool FadedIn { get; private set; }
     public bool FadedOut { get; private set; }
     public bool IsDisposed { get; private set; }
 
@@ -173,11 +172,7 @@ public class LoadedSound(SoundParams sound, ClientEventAPI events) : ILoadedSoun
 
     public void Dispose() => IsDisposed = true;
 
-    public void FadeIn(float seconds, Action<ILoadedSound> onFaded)
-    {
-        FadedIn = true;
-        CallAfter(seconds, onFaded);
-    }
+    public void FadeIn(float seconds, Action<ILoadedSound> onFaded) => CallAfter(seconds, onFaded);
 
     public void FadeOut(float seconds, Action<ILoadedSound> onFaded)
     {
