@@ -36,7 +36,7 @@ internal sealed class BlockEntityInteractionSource : ChangeNotifier
     private Entity? _currentEntity;   
     
     // Optional custom help position provided by the entity
-    private ICustomInteractionHelpPositioning? _cp;    
+    private ICustomInteractionHelpPositioning? _helpPositioning;    
     
     // Last seen target identity (to avoid re-resolving every tick)
     private BlockPos? _lastBlockPos;
@@ -82,10 +82,10 @@ internal sealed class BlockEntityInteractionSource : ChangeNotifier
         // follows a moving entity, while a block target uses the position cached at resolve time.
         if (_currentEntity != null)
         {
-            if (_cp != null)
+            if (_helpPositioning != null)
             {
-                Vec3d? cpPos = _cp.GetInteractionHelpPosition();
-                if (cpPos != null) return cpPos;
+                Vec3d? helpPos = _helpPositioning.GetInteractionHelpPosition();
+                if (helpPos != null) return helpPos;
             }
             return EntityTopPos(_currentEntity);
         }
@@ -103,7 +103,7 @@ internal sealed class BlockEntityInteractionSource : ChangeNotifier
         if (entitySel == null)
         {
             _currentEntity = null;
-            _cp = null;
+            _helpPositioning = null;
             BlockSelection? blockSel = player.CurrentBlockSelection;
             if (blockSel != null) BlockInView(player, blockSel);
             else NothingInView();
@@ -155,7 +155,7 @@ internal sealed class BlockEntityInteractionSource : ChangeNotifier
         _currentEntity = entitySel.Entity;
         // The positioning interface is looked up once for each new target instead of on every
         // frame.
-        _cp = _currentEntity?.GetInterface<ICustomInteractionHelpPositioning>();
+        _helpPositioning = _currentEntity?.GetInterface<ICustomInteractionHelpPositioning>();
         Resolve(player, blockSel, entitySel);
     }
 

@@ -60,9 +60,9 @@ public class EdgeBar(
 
     public override Widget Build(BuildContext context)
     {
-        // Despite its name, this value is the fill length along either axis. For example, a bar of
-        // height 80 with a value of 0.25 fills 20.
-        float fillH = Height * Value;
+        // The fill length along either axis. For example, a bar of height 80 with a value of 0.25
+        // fills 20.
+        float fillLen = Height * Value;
         var r = new Vector4(CornerRadius);
         var scheme = HudUiConfig.Current.ResolveColorScheme(context);
         var barBg = scheme.Surface.WithAlpha(0.65f);
@@ -77,15 +77,15 @@ public class EdgeBar(
 
         // A fill of half a unit or less is not drawn. For example, a value of 0.004 on a bar of
         // height 100 gives 0.4.
-        if (fillH > 0.5f)
+        if (fillLen > 0.5f)
         {
             Widget fill = new Container(style: new BoxStyle { Color = Color, CornerRadius = r });
             if (NoiseShader != null)
                 fill = new ShaderMask(shader: NoiseShader, child: fill, offset: NoiseOffset);
-            layers.Add(FillSlice(fillH, fill));
+            layers.Add(FillSlice(fillLen, fill));
             // The border is sized to the fill slice and not to the whole bar, so it outlines only
             // the filled part.
-            layers.Add(FillSlice(fillH, new Container(style: new BoxStyle
+            layers.Add(FillSlice(fillLen, new Container(style: new BoxStyle
             {
                 CornerRadius = r,
                 BorderThickness = 1f,
@@ -94,7 +94,7 @@ public class EdgeBar(
         }
 
         // Red low-HP flash
-        if (FlashEnabled && Value < FlashThreshold && Value > 0f && fillH > 0.5f)
+        if (FlashEnabled && Value < FlashThreshold && Value > 0f && fillLen > 0.5f)
         {
             // The pulse ranges from 0 to 0.3 and is used as the tint's alpha. A phase of π/2 gives
             // 0.3, and a phase of -π/2 gives 0.
@@ -103,7 +103,7 @@ public class EdgeBar(
             if (pulse > 0.01f)
             {
                 var flashRgba = new Vector4(1f, 0.82f, 0.82f, pulse);
-                layers.Add(FillSlice(fillH, new Container(style: new BoxStyle
+                layers.Add(FillSlice(fillLen, new Container(style: new BoxStyle
                 {
                     Color = flashRgba,
                     CornerRadius = r

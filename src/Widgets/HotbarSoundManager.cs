@@ -87,13 +87,13 @@ public class HotbarSoundManager : IDisposable
             // it continues without a restart, and the ContainsKey check below stops a duplicate.
             if (prevSounds.Idle.Location is not null
                 && prevSounds.Idle.Location != nowSounds?.Idle.Location
-                && idleSounds.TryGetValue(prevSounds.Idle.Location, out var idleToFreeze))
+                && idleSounds.TryGetValue(prevSounds.Idle.Location, out var idleToFadeOut))
             {
                 var idleKey = prevSounds.Idle.Location;
                 // The entry is removed at once, so switching back during the fade starts a new loop.
                 // The fade-out callback stops and disposes the sound.
                 idleSounds.Remove(idleKey);
-                idleToFreeze.FadeOut(1f, s =>
+                idleToFadeOut.FadeOut(1f, s =>
                 {
                     s.Stop();
                     s.Dispose();

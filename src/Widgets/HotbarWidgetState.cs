@@ -102,14 +102,14 @@ internal class HotbarWidgetState : State<HotbarWidget>
         _soundManager.Update();
 
         // Update held item popup + animation
-        IClientPlayer player2 = Widget.Capi.World.Player;
-        _heldItemName.Value = player2.InventoryManager.ActiveHotbarSlot?.GetStackName();
+        IClientPlayer player = Widget.Capi.World.Player;
+        _heldItemName.Value = player.InventoryManager.ActiveHotbarSlot?.GetStackName();
         // Restarting from 0 resets the fade, so repeated switches keep the popup fully visible.
         _heldItemHideController.Forward(0);
 
         // Notify the animation manager of the new active slot
-        if (player2.Entity.AnimManager is PlayerAnimationManager pam)
-            pam.OnActiveSlotChanged(player2.InventoryManager.ActiveHotbarSlot);
+        if (player.Entity.AnimManager is PlayerAnimationManager pam)
+            pam.OnActiveSlotChanged(player.InventoryManager.ActiveHotbarSlot);
     }
 
     private void OnHotbarSlotModified(int slotId)

@@ -100,12 +100,12 @@ internal class ItemInfoOverlayState : State<ItemInfoOverlay>
 
         if (slot?.Itemstack != null)
         {
-            var is_ = slot.Itemstack;
-            _prevItemId = is_.Id;
-            _prevStackSize = is_.StackSize;
-            _prevItemClass = is_.Class;
+            var stack = slot.Itemstack;
+            _prevItemId = stack.Id;
+            _prevStackSize = stack.StackSize;
+            _prevItemClass = stack.Class;
 
-            string name = is_.GetName();
+            string name = stack.GetName();
             SetState(() =>
             {
                 _itemName = name;

@@ -12,7 +12,7 @@ using Vintagestory.API.Client;
 namespace HudUI.Widgets;
 
 /// <summary>
-/// Stateful widget that subscribes to a WorldInteractionSource and rebuilds
+/// Stateful widget that subscribes to a BlockEntityInteractionSource and rebuilds
 /// when interactions are resolved.
 /// </summary>
 internal class WorldInteractionHelp : StatefulWidget
@@ -52,12 +52,12 @@ internal class WorldInteractionHelpState : State<WorldInteractionHelp>
 
         // Whole seconds of world time, e.g. 12345 ms gives 12. It is computed once per build, so
         // every row gets the same value.
-        int secondFlicker = (int)(Widget.Capi.World.ElapsedMilliseconds / 1000);
+        int cycleIndex = (int)(Widget.Capi.World.ElapsedMilliseconds / 1000);
 
         var rows = new List<Widget>(interactions.Count);
         // Rows are keyed by position, so row i is matched with the previous row i across rebuilds.
         for (int i = 0; i < interactions.Count; i++)
-            rows.Add(new WorldInteractionRow(interactions[i], secondFlicker,
+            rows.Add(new WorldInteractionRow(interactions[i], cycleIndex,
                 new ValueKey<int>(i)));
 
         return new Column(2, MainAxisAlignment.Start,
