@@ -89,10 +89,9 @@ public class HotbarSoundManager : IDisposable
                 && prevSounds.Idle.Location != nowSounds?.Idle.Location
                 && idleSounds.TryGetValue(prevSounds.Idle.Location, out var idleToFadeOut))
             {
-                var idleKey = prevSounds.Idle.Location;
                 // The entry is removed at once, so switching back during the fade starts a new loop.
                 // The fade-out callback stops and disposes the sound.
-                idleSounds.Remove(idleKey);
+                idleSounds.Remove(prevSounds.Idle.Location);
                 idleToFadeOut.FadeOut(1f, s =>
                 {
                     s.Stop();
