@@ -168,79 +168,77 @@ public class HudModSystem : ModSystem
         }
     }
 
-        /// <summary>
-        /// A missing value or a max of zero or less leaves everything unchanged, which also keeps
-        /// the division safe. Example: 12 of 15 HP gives a fraction of 0.8 and a display value of
-        /// 12.
-        /// </summary>
-        private void ReadHealth()
+    /// <summary>
+    /// A missing value or a max of zero or less leaves everything unchanged, which also keeps
+    /// the division safe. Example: 12 of 15 HP gives a fraction of 0.8 and a display value of
+    /// 12.
+    /// </summary>
+    private void ReadHealth()
+    {
+        EntityPlayer? player = _api?.World?.Player?.Entity;
+        if (player is null) return;
+
+        var healthAttr = player.WatchedAttributes.GetTreeAttribute("health");
+        if (healthAttr is null) return;
+
+        float? currentHp = healthAttr.TryGetFloat("currenthealth");
+        float? maxHp = healthAttr.TryGetFloat("maxhealth");
+        if (!currentHp.HasValue || !maxHp.HasValue || maxHp.Value <= 0) return;
+
+        _currentHp = currentHp.Value;
+        _maxHp = maxHp.Value;
+        _healthNotifier.Value = _currentHp / _maxHp;
+        _healthDisplayNotifier.Value = _currentHp;
+    }
+
+    private void ReadOxygen()
+    {
+        EntityPlayer? player = _api?.World?.Player?.Entity;
+        if (player is null) return;
+
+        var oxygenAttr = player.WatchedAttributes.GetTreeAttribute("oxygen");
+        if (oxygenAttr is null) return;
+
+        float? currentOxygen = oxygenAttr.TryGetFloat("currentoxygen");
+        float? maxOxygen = oxygenAttr.TryGetFloat("maxoxygen");
+        if (!currentOxygen.HasValue || !maxOxygen.HasValue || maxOxygen.Value <= 0) return;
+
+        _currentOxygen = currentOxygen.Value;
+        _maxOxygen = maxOxygen.Value;
+        // Example: 3000 of 10000 oxygen gives 0.3 for the bar and 3 for the display, since the display
+        // divides by 1000.
+        float percent = _currentOxygen / _maxOxygen;
+
+        _oxygenNotifier.Value = percent;
+        _oxygenDisplayNotifier.Value = _currentOxygen / 1000f;
+
+        // Handle edge bar visibility (only show when not full)
+        EdgeBarController? controller = EdgeBarController.Instance;
+        if (controller is null) return;
+
+        // The bar exists only while oxygen is below full: it is added on the first tick under 1 and
+        // removed on the first tick back at 1, and HasBar keeps this from adding or removing it
+        // repeatedly.
+        bool shouldShow = percent < 1f;
+        bool isShowing = controller.HasBar("oxygen");
+
+        if (shouldShow && !isShowing)
         {
-            EntityPlayer? player = _api?.World?.Player?.Entity;
-            if (player is null) return;
-
-            var healthAttr = player.WatchedAttributes.GetTreeAttribute("health");
-            if (healthAttr is null) return;
-
-            float? currentHp = healthAttr.TryGetFloat("currenthealth");
-            float? maxHp = healthAttr.TryGetFloat("maxhealth");
-            if (!currentHp.HasValue || !maxHp.HasValue || maxHp.Value <= 0) return;
-
-            _currentHp = currentHp.Value;
-            _maxHp = maxHp.Value;
-            _healthNotifier.Value = _currentHp / _maxHp;
-            _healthDisplayNotifier.Value = _currentHp;
+            var oxygenConfig = new EdgeBarConfig(
+                "#219ebc".FromHex(),
+                _oxygenNotifier,
+                16f, 55f, 2f, 0.2f,
+                null,
+                "hudui", "textures/hotbar/icons/bubbles.svg",
+                _oxygenDisplayNotifier,
+                20f);
+            controller.AddBar("oxygen", Left, oxygenConfig, 0);
         }
-
-
-
-        private void ReadOxygen()
-{
-    EntityPlayer? player = _api?.World?.Player?.Entity;
-    if (player is null) return;
-
-    var oxygenAttr = player.WatchedAttributes.GetTreeAttribute("oxygen");
-    if (oxygenAttr is null) return;
-
-    float? currentOxygen = oxygenAttr.TryGetFloat("currentoxygen");
-    float? maxOxygen = oxygenAttr.TryGetFloat("maxoxygen");
-    if (!currentOxygen.HasValue || !maxOxygen.HasValue || maxOxygen.Value <= 0) return;
-
-    _currentOxygen = currentOxygen.Value;
-    _maxOxygen = maxOxygen.Value;
-    // Example: 3000 of 10000 oxygen gives 0.3 for the bar and 3 for the display, since the display
-    // divides by 1000.
-    float percent = _currentOxygen / _maxOxygen;
-
-    _oxygenNotifier.Value = percent;
-    _oxygenDisplayNotifier.Value = _currentOxygen / 1000f;
-
-    // Handle edge bar visibility (only show when not full)
-    EdgeBarController? controller = EdgeBarController.Instance;
-    if (controller is null) return;
-
-    // The bar exists only while oxygen is below full: it is added on the first tick under 1 and
-    // removed on the first tick back at 1, and HasBar keeps this from adding or removing it
-    // repeatedly.
-    bool shouldShow = percent < 1f;
-    bool isShowing = controller.HasBar("oxygen");
-
-    if (shouldShow && !isShowing)
-    {
-        var oxygenConfig = new EdgeBarConfig(
-            "#219ebc".FromHex(),
-            _oxygenNotifier,
-            16f, 55f, 2f, 0.2f,
-            null,
-            "hudui", "textures/hotbar/icons/bubbles.svg",
-            _oxygenDisplayNotifier,
-            20f);
-        controller.AddBar("oxygen", Left, oxygenConfig, 0);
+        else if (!shouldShow && isShowing)
+        {
+            controller.RemoveBar("oxygen");
+        }
     }
-    else if (!shouldShow && isShowing)
-    {
-        controller.RemoveBar("oxygen");
-    }
-}
 
     private void ReadThirst()
     {
