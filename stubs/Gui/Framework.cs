@@ -214,26 +214,13 @@ public class ListenableBuilder(ChangeNotifier listenable, Func<BuildContext, Wid
 
 internal class ListenableBuilderState : State<ListenableBuilder>
 {
-    private ChangeNotifier? _listening;
-
-    public override void InitState() => Listen();
-
-    private void Listen()
-    {
-        _listening?.RemoveListener(OnChanged);
-        _listening = Widget.Listenable;
-        _listening.AddListener(OnChanged);
-    }
+    public override void InitState() => Widget.Listenable.AddListener(OnChanged);
 
     private void OnChanged() => SetState(() => { });
 
-    public override Widget Build(BuildContext context)
-    {
-        if (_listening != Widget.Listenable) Listen();
-        return Widget.Builder(context);
-    }
+    public override Widget Build(BuildContext context) => Widget.Builder(context);
 
-    public override void Dispose() => _listening?.RemoveListener(OnChanged);
+    public override void Dispose() => Widget.Listenable.RemoveListener(OnChanged);
 }
 
 public record ColorScheme(Vector4 Primary, Vector4 Surface, Vector4 Border, Vector4 OnSurface, Vector4 OnSurfaceVariant);
